@@ -49,6 +49,7 @@ namespace Agilent.SA.RathMath
         ArraySegmentEx<float> m_deltaArray;
         DspVector m_kaiserVec;
         double m_lastAlpha = 999.999;
+        WindowCorrType m_lastScaleType;
         /// <summary>
         /// The buffers must hold at least InterpSize floats each. Replacing them invalidates the
         /// cached table, so the shape is reset.
@@ -163,9 +164,9 @@ namespace Agilent.SA.RathMath
             int kaiserOffset = m_kaiser.InnerLowerBound;
             int deltaOffset = m_deltaArray.InnerLowerBound;
 
-            // The table is rebuilt only when the shape factor changes; the 999.999 sentinel set
-            // elsewhere forces a rebuild after construction or after new buffers are supplied.
-            if (m_lastAlpha != a)
+            // The table is rebuilt only when the shape factor or the correction type changes; the 999.999
+            // sentinel set elsewhere forces a rebuild after construction or after new buffers are supplied.
+            if (m_lastAlpha != a || m_lastScaleType != scale_type)
             {
                 // Compute Kaiser array
                 int numPoints = kaiserOffset + InterpSize;
@@ -174,7 +175,7 @@ namespace Agilent.SA.RathMath
                 // itself, sampled at InterpSize points.
                 for (int i = kaiserOffset; i < numPoints; i++)
                     kaiserArr[i] = 1f;
-                m_kaiserVec.SetData(m_kaiser);
+                m_kaiserVec.SetData(new ArraySegmentEx<float>(kaiserArr, kaiserOffset, InterpSize));
                 m_kaiserVec.Inplace_WindowKaiser(a, scale_type);
 
                 // Compute m_deltaArray
@@ -189,6 +190,7 @@ namespace Agilent.SA.RathMath
                     m_deltaArray[i] = (stop - start) / 4194304.0f; // 2^22 divided by InterpSize
                 }
                 m_lastAlpha = a;
+                m_lastScaleType = scale_type;
             }
 
             uint N = (uint)Points;

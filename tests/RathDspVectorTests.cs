@@ -79,6 +79,8 @@ public class RathDspVectorTests
         foreach (float[] table in new[]
         {
             Interpolated(1024, WindowCorrType.Density),
+            Interpolated(1024, WindowCorrType.Amplitude, WindowCorrType.Density),
+            Interpolated(2048, WindowCorrType.Density),
         })
         {
             for (int i = 0; i < table.Length; i++)
