@@ -187,7 +187,7 @@ namespace Agilent.SA.RathMath
                     float stop = m_kaiser[(i + 1) % InterpSize];
                     // Each table step spans 2^32 / InterpSize = 2^22 phase units, so this gives
                     // the change per phase unit used when interpolating between entries.
-                    m_deltaArray[i] = (stop - start) / 4194304.0f; // 2^22 divided by InterpSize
+                    m_deltaArray[i] = (stop - start) / 4194304.0f; // 2^32 divided by InterpSize
                 }
                 m_lastAlpha = a;
                 m_lastScaleType = scale_type;
