@@ -195,11 +195,9 @@ namespace Agilent.SA.RathMath
 
             uint N = (uint)Points;
             float[] data = Data;
-            double rate = 1.0 / N;
             // Phase is fixed-point over 2^32 for the whole vector, so inc is the step per point;
             // for N = 8192, inc = 524288.
-            double rate_4_billion = rate * 4294967296.0;
-            uint inc = (uint)rate_4_billion;
+            uint inc = (uint)(4294967296.0 / N);
 
 
             // Break into chunks processed in parallel:
