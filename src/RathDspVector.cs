@@ -169,11 +169,10 @@ namespace Agilent.SA.RathMath
             if (m_lastAlpha != a || m_lastScaleType != scale_type)
             {
                 // Compute Kaiser array
-                int numPoints = kaiserOffset + InterpSize;
                 float[] kaiserArr = m_kaiser.InnerArray();
                 // The table is filled with ones so that windowing it leaves the Kaiser shape
                 // itself, sampled at InterpSize points.
-                for (int i = kaiserOffset; i < numPoints; i++)
+                for (int i = kaiserOffset; i < kaiserOffset + InterpSize; i++)
                     kaiserArr[i] = 1f;
                 m_kaiserVec.SetData(new ArraySegmentEx<float>(kaiserArr, kaiserOffset, InterpSize));
                 m_kaiserVec.Inplace_WindowKaiser(a, scale_type);
