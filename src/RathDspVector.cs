@@ -115,9 +115,7 @@ namespace Agilent.SA.RathMath
             else
             {
                 // Complex data holds two floats per point, so the routine walks 2 * Points values.
-                int N = this.Points * 2;
-                float[] data = this.Data;
-                RathCore.Dsp.Inplace_MagnitudeSquared(data, Offset, N);
+                RathCore.Dsp.Inplace_MagnitudeSquared(Data, Offset, Points * 2);
                     // Each interleaved pair is now one real power value, so the vector is marked
                     // real.
                     IsComplex = false;
@@ -140,9 +138,7 @@ namespace Agilent.SA.RathMath
                 return;
             }
 
-            int N = this.Points * 2;
-            float[] data = this.Data;
-            RathCore.Dsp.Inplace_MagnitudeSquared_SwapHalves(data, Offset, N);
+            RathCore.Dsp.Inplace_MagnitudeSquared_SwapHalves(Data, Offset, Points * 2);
             IsComplex = false;
         }
 
