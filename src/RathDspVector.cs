@@ -95,9 +95,9 @@ namespace Agilent.SA.RathMath
             // integer division is handled below.
             int numSubChunks = N / SubChunk;
             Parallel.For(0, numSubChunks, i =>
-        {
-            RathCore.Dsp.Inplace_Decibels(data, i * SubChunk + Offset, SubChunk, offset_dB);
-        });
+            {
+                RathCore.Dsp.Inplace_Decibels(data, i * SubChunk + Offset, SubChunk, offset_dB);
+            });
             // due to integer division, extra chunk may remain:
             int remainder = N - numSubChunks * SubChunk;
             if (remainder > 0)
@@ -116,9 +116,9 @@ namespace Agilent.SA.RathMath
             {
                 // Complex data holds two floats per point, so the routine walks 2 * Points values.
                 RathCore.Dsp.Inplace_MagnitudeSquared(Data, Offset, Points * 2);
-                    // Each interleaved pair is now one real power value, so the vector is marked
-                    // real.
-                    IsComplex = false;
+                // Each interleaved pair is now one real power value, so the vector is marked
+                // real.
+                IsComplex = false;
             }
         }
 
