@@ -61,16 +61,16 @@ namespace Agilent.SA.RathMath
             m_lastAlpha  = 999.999;
         }
 
+        public void Inplace_Decibels(double scale)
+        {
+            Inplace_Decibels(scale, 1.0, 0.0);
+        }
         /// <summary>
         /// Specialized version of Inplace_Decibels.  Allows computing of Log10 and scale_factor at the same time.
         /// </summary>
         /// <param name="logScale">Typically 10 or 20</param>
         /// <param name="linearScale">Multiplier before taking Log10</param>
         /// <param name="logOffset">Offset added after multiplying with logScale</param>
-        public void Inplace_Decibels(double scale)
-        {
-            Inplace_Decibels(scale, 1.0, 0.0);
-        }
         public void Inplace_Decibels(double logScale, double linearScale=1.0, double logOffset=0.0)
         {
             // Only a log scale of 10 takes the fused parallel path; any other scale falls back to
